@@ -37,7 +37,7 @@ namespace Quaretix.Installer.Bootstrap
       // The language is resolved from the current thread's UI culture, so on ZThreads it is always
       // "en".
       Localization.SetLanguageResolver(() => Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName);
-      Localization.SetResource("en", typeof(Resources));
+      Localization.SetResource("en", typeof(Properties.Resources));
       Localization.SetResource("cs", typeof(CZ_Resources));
       Localization.SetResource("de", typeof(DE_Resources));
       Localization.SetResource("es", typeof(ES_Resources));

@@ -32,7 +32,7 @@ namespace Quaretix.Installer.Utils
 		public static void Log([NotNull] string message, string source = Logger.DefaultSource, Level level = Level.Info, bool doNotReportError = false, bool reportOnly = false, [CanBeNull] Dictionary<string, byte[]> files = null, uint indentLevel = 0)
 		{
 			if (!reportOnly)
-				LogInternal(new LogEntry {Message = message, Source = source, Level = level, EntryIndentLevel = indentLevel});
+				LogInternal(new LogEntry {Message = message, Source = source, Level = level, EntryIndentLevel = indentLevel + GetIndentLevel()});
 
 			// Errors are reported unless doNotReportError is set. With reportOnly, any level is
 			// reported and nothing is logged locally.
@@ -45,7 +45,7 @@ namespace Quaretix.Installer.Utils
 		public static void Log([NotNull] Exception exception, string source = Logger.DefaultSource, bool doNotReportError = false, bool reportOnly = false, [CanBeNull] Dictionary<string, byte[]> files = null, uint indentLevel = 0)
 		{
 			if (!reportOnly)
-				LogInternal(new ExceptionEntry {Exception = exception, Source = source, Level = Level.Error, EntryIndentLevel = indentLevel});
+				LogInternal(new ExceptionEntry {Exception = exception, Source = source, Level = Level.Error, EntryIndentLevel = indentLevel + GetIndentLevel()});
 
 			// Exceptions are always reported unless suppressed, and reportOnly forces the report.
 			if (!doNotReportError || reportOnly)
@@ -163,6 +163,11 @@ namespace Quaretix.Installer.Utils
 			/// </summary>
 			private DateTime Timestamp { get; } = DateTime.UtcNow;
 
+			/// <summary>
+			/// The thread that logged the entry.
+			/// </summary>
+			private int ThreadId { get; } = Thread.CurrentThread.ManagedThreadId;
+
 			private string _source;
 
 			public virtual string Message { get; set; }
@@ -194,12 +199,12 @@ namespace Quaretix.Installer.Utils
 					line += $"{Timestamp:HH:mm:ss.fff}";
 				}
 
-				line += $"[{Thread.CurrentThread.ManagedThreadId:D3}] [{Level}] [{Source}]:\t";
+				line += $"[{ThreadId:D3}] [{Level}] [{Source}]:\t";
 
-				// Tabs are the entry's own level plus the indent depth of the thread doing the
-				// formatting. For example, an entry with level 1 formatted inside two nested
-				// Indent scopes gets 3 tabs.
-				for (uint i = 0; i < EntryIndentLevel + GetIndentLevel(); i++)
+				// Tabs are the entry's own level plus the indent depth of the logging thread when
+				// it logged. For example, an entry with level 1 logged inside two nested Indent
+				// scopes gets 3 tabs.
+				for (uint i = 0; i < EntryIndentLevel; i++)
 				{
 					line += '\t';
 				}

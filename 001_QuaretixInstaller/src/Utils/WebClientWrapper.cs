@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Net;
 
 namespace Quaretix.Installer.Utils
@@ -59,6 +60,23 @@ namespace Quaretix.Installer.Utils
 		{
 			get { return _webClient.Headers; }
 			set { _webClient.Headers = value; }
+		}
+
+		public event DownloadProgressChangedEventHandler DownloadProgressChanged
+		{
+			add { _webClient.DownloadProgressChanged += value; }
+			remove { _webClient.DownloadProgressChanged -= value; }
+		}
+
+		public event AsyncCompletedEventHandler DownloadFileCompleted
+		{
+			add { _webClient.DownloadFileCompleted += value; }
+			remove { _webClient.DownloadFileCompleted -= value; }
+		}
+
+		public void DownloadFileAsync(Uri address, string fileName)
+		{
+			_webClient.DownloadFileAsync(address, fileName);
 		}
 
 		#endregion

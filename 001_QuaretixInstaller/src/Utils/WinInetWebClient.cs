@@ -102,6 +102,27 @@ namespace Quaretix.Installer.Utils
       }
     }
 
+    public event DownloadProgressChangedEventHandler DownloadProgressChanged;
+
+    public event AsyncCompletedEventHandler DownloadFileCompleted;
+
+    public void DownloadFileAsync([NotNull] Uri address, [NotNull] string fileName)
+    {
+      new System.Threading.Thread(() =>
+      {
+        Exception error = null;
+        try
+        {
+          DownloadFile(address.ToString(), fileName);
+        }
+        catch (Exception exception)
+        {
+          error = exception;
+        }
+        DownloadFileCompleted?.Invoke(this, new AsyncCompletedEventArgs(error, false, null));
+      }) { IsBackground = true }.Start();
+    }
+
     private void DoRequest([NotNull] string address, string verb, [NotNull] Stream outputStream, [CanBeNull] string data = null)
     {
       Uri uri = new Uri(address);

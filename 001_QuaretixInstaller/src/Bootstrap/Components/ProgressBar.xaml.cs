@@ -1,6 +1,5 @@
 namespace Quaretix.Installer.Bootstrap.Components
 {
-    using Microsoft.ServiceModel.Samples;
     using System;
     using System.Security.Cryptography;
     using System.Windows;

@@ -28,6 +28,10 @@ namespace Quaretix.Installer.Bootstrap.Utils
         /// </summary>
         const string ServiceEndpoint = "https://account.vendor.example/webapi2/InstallerService/v1/";
         /// <summary>
+        /// The base address in use: the /ServiceEndpoint option where it is given.
+        /// </summary>
+        internal static string BaseAddress => CommandLineArgs.ServiceEndpoint ?? ServiceEndpoint;
+        /// <summary>
         /// Only one handler is kept. Registering again replaces the previous one, so register
         /// before the request can finish.
         /// </summary>
@@ -80,7 +84,7 @@ namespace Quaretix.Installer.Bootstrap.Utils
 
                         // If the upload throws, Result stays null and the completed handler sees
                         // that.
-                        args.Result = webClient.UploadString(ServiceEndpoint + "GetInstallerDependencies2", postData);
+                        args.Result = webClient.UploadString(BaseAddress + "GetInstallerDependencies2", postData);
 
                     }
                     catch (Exception e)

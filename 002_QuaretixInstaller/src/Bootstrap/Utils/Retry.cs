@@ -124,7 +124,7 @@ namespace Quaretix.Installer.Bootstrap.Utils
             {
                 if ((latestException != null) && (latestExceptionClearAllowed))
                 {
-                    latestException.Log(force: true);
+                    latestException.Log();
                 }
                 else
                 {

@@ -55,11 +55,8 @@ namespace Quaretix.Installer.Bootstrap.Tests
         private Guid AddInstaller(params string[] names)
         {
             var guid = Guid.NewGuid();
-            foreach (var name in names)
-            {
-                Directory.CreateDirectory(Path.Combine(_root, guid.ToString()));
-                File.WriteAllText(Path.Combine(_root, guid.ToString(), name), "content of " + name);
-            }
+            var folder = Directory.CreateDirectory(Path.Combine(_root, guid.ToString()));
+            foreach (var name in names) File.WriteAllText(Path.Combine(folder.FullName, name), "content of " + name);
             return guid;
         }
 

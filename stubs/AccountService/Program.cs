@@ -80,15 +80,16 @@ namespace Quaretix.Stubs.AccountService
         {
             var path = Uri.UnescapeDataString(request.Url.AbsolutePath.Substring(new Uri(_prefix).AbsolutePath.Length));
             var segments = path.Split('/');
+            var file = segments.Length == 3 && segments[0] == "files" ? FilePath(segments[1], segments[2]) : "";
 
             if (request.HttpMethod == "POST" && path == "GetInstallerDependencies2")
             {
                 var body = new JavaScriptSerializer().Deserialize<Dictionary<string, Dictionary<string, object>>>(ReadBody(request));
                 WriteJson(response, GetInstallerDependencies(body["Configuration"]["InstallerGuid"] as string));
             }
-            else if (request.HttpMethod == "GET" && segments.Length == 3 && segments[0] == "files" && File.Exists(FilePath(segments[1], segments[2])))
+            else if (request.HttpMethod == "GET" && File.Exists(file))
             {
-                var bytes = File.ReadAllBytes(FilePath(segments[1], segments[2]));
+                var bytes = File.ReadAllBytes(file);
                 response.ContentType = "application/octet-stream";
                 response.OutputStream.Write(bytes, 0, bytes.Length);
             }

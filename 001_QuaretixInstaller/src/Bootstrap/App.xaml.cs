@@ -172,7 +172,7 @@ namespace Quaretix.Installer.Bootstrap
             long intAccentColor = (int)accentColorKey.GetValue("AccentColor");
             AccentColor = new Color()
             {
-              A = (byte)(intAccentColor >> 32),
+              A = (byte)(intAccentColor >> 24),
               B = (byte)(intAccentColor >> 16),
               G = (byte)(intAccentColor >> 8),
               R = (byte)intAccentColor,

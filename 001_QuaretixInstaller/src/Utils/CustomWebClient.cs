@@ -29,7 +29,8 @@ namespace Quaretix.Installer.Utils
 		protected override WebRequest GetWebRequest(Uri address)
 		{
 			// Requests that are not HTTP are returned without these settings.
-			var request = base.GetWebRequest(address) as HttpWebRequest;
+			var webRequest = base.GetWebRequest(address);
+			var request = webRequest as HttpWebRequest;
 			if (request != null)
 			{
 				// Each request gives up after 5 seconds and does not keep the connection open for
@@ -40,7 +41,7 @@ namespace Quaretix.Installer.Utils
 				request.SetProxyCredentials(address);
 			}
 
-			return request;
+			return webRequest;
 		}
 
 		#region Explicit IWebClient implementation

@@ -65,9 +65,12 @@ namespace Quaretix.Installer.Utils
 		{
 			var logLines = new StringBuilder();
 
-			foreach (var entry in BootstrapLogEntries)
+			lock (BootstrapLogEntries)
 			{
-				logLines.AppendLine(entry.ToString());
+				foreach (var entry in BootstrapLogEntries)
+				{
+					logLines.AppendLine(entry.ToString());
+				}
 			}
 			return logLines.ToString();
 		}
@@ -116,7 +119,7 @@ namespace Quaretix.Installer.Utils
 			}
 			else
 			{
-				BootstrapLogEntries.Add(entry);
+				lock (BootstrapLogEntries) BootstrapLogEntries.Add(entry);
 			}
 		}
 

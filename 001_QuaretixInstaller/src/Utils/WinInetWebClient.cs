@@ -85,9 +85,8 @@ namespace Quaretix.Installer.Utils
         Headers[HttpRequestHeader.ContentType] = "application/json; charset=utf-16";
         DoRequest(address, "GET", outputStream);
 
-        // The response body is decoded as UTF-16, so a body in another encoding comes back
-        // garbled.
-        return Encoding.Unicode.GetString(outputStream.ToArray());
+        // The response body is decoded as UTF-8, which ASCII is a part of.
+        return Encoding.UTF8.GetString(outputStream.ToArray());
       }
     }
 
@@ -157,10 +156,9 @@ namespace Quaretix.Installer.Utils
         int dataLength = 0;
         if (data != null)
         {
-          // The body is sent as ANSI bytes, one per char, so the length given is data.Length;
-          // characters outside ANSI are not carried through.
-          writeDataPtr = Marshal.StringToHGlobalAnsi(data);
-          dataLength = data.Length;
+          // The body is sent as UTF-16 bytes, two per char, as the Content-Type header says.
+          writeDataPtr = Marshal.StringToHGlobalUni(data);
+          dataLength = data.Length * 2;
         }
 
         string headers = "";
@@ -180,12 +178,12 @@ namespace Quaretix.Installer.Utils
           bytesRead = 0;
 
           bool dataAvailable = InternetReadFile(hOpenRequest, readDataPtr, BUFFER_SIZE, ref bytesRead);
+          if (!dataAvailable) throw new Win32Exception();
 
           Marshal.Copy(readDataPtr, buffer, 0, (int)bytesRead);
           outputStream.Write(buffer, 0, (int)bytesRead);
 
-          // A call that reads zero bytes marks the end of the response. If a call fails, the loop
-          // also stops without throwing, so the output stays truncated.
+          // A call that reads zero bytes marks the end of the response; a failed call throws above.
           if (!dataAvailable || bytesRead == 0) break;
         }
         while (true);

@@ -140,7 +140,9 @@ namespace Quaretix.Stubs.AccountService
 
         private static string ReadBody(HttpListenerRequest request)
         {
-            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding))
+            // The body's charset is taken from its Content-Type, which Mono's ContentEncoding ignores.
+            var charSet = request.ContentType == null ? null : new System.Net.Mime.ContentType(request.ContentType).CharSet;
+            using (var reader = new StreamReader(request.InputStream, charSet == null ? request.ContentEncoding : Encoding.GetEncoding(charSet)))
             {
                 return reader.ReadToEnd();
             }

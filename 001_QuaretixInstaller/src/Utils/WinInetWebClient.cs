@@ -184,7 +184,7 @@ namespace Quaretix.Installer.Utils
           outputStream.Write(buffer, 0, (int)bytesRead);
 
           // A call that reads zero bytes marks the end of the response; a failed call throws above.
-          if (!dataAvailable || bytesRead == 0) break;
+          if (bytesRead == 0) break;
         }
         while (true);
       }

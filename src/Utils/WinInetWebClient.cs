@@ -71,9 +71,7 @@ namespace Quaretix.Installer.Utils
         // rewound before it can be read.
         dataStream.Seek(0, SeekOrigin.Begin);
 
-        string res = outputStream.ReadToEnd();
-
-        return res;
+        return outputStream.ReadToEnd();
       }
     }
 
@@ -150,7 +148,7 @@ namespace Quaretix.Installer.Utils
         string acceptTypes = null;
         // A null version makes WinInet use its default HTTP version, and a null accept-types value
         // sends no Accept header.
-        hOpenRequest = HttpOpenRequest(hInternetConnect, verb, uri.PathAndQuery, null, null, ref acceptTypes, (Flags)(useSSL ? Flags.INTERNET_FLAG_SECURE : 0), IntPtr.Zero);
+        hOpenRequest = HttpOpenRequest(hInternetConnect, verb, uri.PathAndQuery, null, null, ref acceptTypes, useSSL ? Flags.INTERNET_FLAG_SECURE : 0, IntPtr.Zero);
         if (hOpenRequest == IntPtr.Zero) throw new Win32Exception();
 
         int dataLength = 0;
@@ -170,15 +168,14 @@ namespace Quaretix.Installer.Utils
 
         // The unmanaged buffer is filled by InternetReadFile and then copied into the managed
         // buffer. 8192 bytes are read per call.
-        readDataPtr = Marshal.AllocHGlobal(unchecked((int) BUFFER_SIZE));
+        readDataPtr = Marshal.AllocHGlobal((int)BUFFER_SIZE);
         byte[] buffer = new byte[BUFFER_SIZE];
         uint bytesRead;
         do
         {
           bytesRead = 0;
 
-          bool dataAvailable = InternetReadFile(hOpenRequest, readDataPtr, BUFFER_SIZE, ref bytesRead);
-          if (!dataAvailable) throw new Win32Exception();
+          if (!InternetReadFile(hOpenRequest, readDataPtr, BUFFER_SIZE, ref bytesRead)) throw new Win32Exception();
 
           Marshal.Copy(readDataPtr, buffer, 0, (int)bytesRead);
           outputStream.Write(buffer, 0, (int)bytesRead);

@@ -9,13 +9,6 @@ namespace Quaretix.Installer.Utils
     /// </summary>
     internal static class Security
     {
-        /// <summary>
-        /// .NET Framework 4.5 has no enum member for TLS 1.3, so its flag value is cast in
-        /// directly; a runtime or OS without TLS 1.3 support may reject it, which the catch below
-        /// absorbs.
-        /// </summary>
-        private const SecurityProtocolType Tls13 = (SecurityProtocolType)12288;
-
         public static void EnableSecurityProtocols()
         {
             // TLS 1.0 and 1.3 change only when an override is given; with no override they keep
@@ -86,12 +79,13 @@ namespace Quaretix.Installer.Utils
                 {
                     Logger.Log($"Overriding TLS 1.3 to {tls13Value}", "BOOT", Logger.Level.Info);
                     if (tls13Value)
-                        ServicePointManager.SecurityProtocol |= Tls13;
+                        ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls13;
                     else
-                        ServicePointManager.SecurityProtocol &= ~Tls13;
+                        ServicePointManager.SecurityProtocol &= ~SecurityProtocolType.Tls13;
                 }
                 catch
                 {
+                    // A runtime or OS without TLS 1.3 support may reject the flag.
                     Logger.Log($"Overriding TLS 1.3 failed", "BOOT", Logger.Level.Warning);
                 }
             }

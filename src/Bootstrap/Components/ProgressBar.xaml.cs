@@ -1,16 +1,11 @@
 namespace Quaretix.Installer.Bootstrap.Components
 {
     using System;
-    using System.Security.Cryptography;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Shapes;
-    using System.ServiceModel;
     using System.Windows.Media.Animation;
 
-    using Quaretix.Installer.Utils;
-    using Quaretix.Installer.Bootstrap.Utils;
-    
     public partial class ProgressBar : ResourceDictionary
     {        
         private void PART_AnimationCanvas_SizeChanged(object sender, SizeChangedEventArgs e)

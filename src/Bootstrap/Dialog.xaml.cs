@@ -18,10 +18,10 @@ namespace Quaretix.Installer.Bootstrap
     {        
         #region 
         /// <summary>
-        /// Registered as ManualVisibility, the name the manual button in Dialog.xaml binds to. The
-        /// Collapsed default keeps the button hidden unless ShowError sets it.
+        /// ManualVisibility is the name the manual button in Dialog.xaml binds to. The Collapsed
+        /// default keeps the button hidden unless ShowError sets it.
         /// </summary>
-        private static readonly DependencyProperty ManualVisibleProperty = DependencyProperty.Register(
+        private static readonly DependencyProperty ManualVisibilityProperty = DependencyProperty.Register(
             "ManualVisibility",
             typeof(Visibility),
             typeof(Dialog),
@@ -48,8 +48,8 @@ namespace Quaretix.Installer.Bootstrap
         //----------------------------------------------------------------------------
         public Visibility ManualVisibility
         {
-            get { return (Visibility) this.GetValue(ManualVisibleProperty); }
-            set { this.SetValue(ManualVisibleProperty, value); }
+            get { return (Visibility) this.GetValue(ManualVisibilityProperty); }
+            set { this.SetValue(ManualVisibilityProperty, value); }
         }
 
 

@@ -39,7 +39,7 @@ namespace Quaretix.Installer.Bootstrap.Components
             rect.BeginAnimation(Rectangle.MarginProperty, null);
 
             // create new animation
-            ThicknessAnimation a = new ThicknessAnimation(
+            ThicknessAnimation animation = new ThicknessAnimation(
                 new Thickness(-rectangleWidth - space, 0, 0, 0),
                 new Thickness(canvas.ActualWidth + space, 0, 0, 0),
                 new Duration(new TimeSpan(0, 0, 1)),
@@ -47,10 +47,10 @@ namespace Quaretix.Installer.Bootstrap.Components
             );
 
             // Each loop starts fully off the left edge. ClipToBounds hides the overflow.
-            a.RepeatBehavior = RepeatBehavior.Forever;
+            animation.RepeatBehavior = RepeatBehavior.Forever;
 
             // start animation
-            rect.BeginAnimation(Rectangle.MarginProperty, a);
+            rect.BeginAnimation(Rectangle.MarginProperty, animation);
 
 
         }
